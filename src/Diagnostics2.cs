@@ -2,6 +2,8 @@ using System;
 using System.Reflection;
 using log4net;
 
+[assembly: log4net.Config.XmlConfigurator(ConfigFile = "log4net.config")]
+
 internal sealed class Diagnostics2
 {
 	/// <summary>

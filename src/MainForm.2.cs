@@ -99,7 +99,7 @@ internal sealed partial class MainForm : Form
 					int speedIndex = this.Lines.Length - 1;
 					if (this.Lines[speedIndex].Contains("speed="))
 					{
-						int startIndex = this.Lines[speedIndex].IndexOf("speed=") + 4;
+						int startIndex = this.Lines[speedIndex].IndexOf("speed=") + 6;
 						int length = this.Lines[speedIndex].Length - 1 - startIndex;
 						updater.ResultText = "fps:" + this.Lines[speedIndex].Substring(startIndex, length) + "X";
 					}
@@ -231,7 +231,7 @@ internal sealed partial class MainForm : Form
 
 		internal void ApplySize()
 		{
-			this.Item.SubItems[1].Text = this.Size;
+			this.Item.SubItems[2].Text = this.Size;
 		}
 	}
 

@@ -923,6 +923,10 @@ internal sealed partial class MainForm : Form
                 return;
             }
 
+            startButton.Enabled=true;
+            retryButton.Enabled=true;
+            segmentsMenuItem.Enabled=true;
+            analysisTimer.Start();
             logErrorsMenuItem.Checked=true;
             bufferSize=Math.Max(10000000, 13000000);
             FfmpegLoader.ConfigureRootPath();

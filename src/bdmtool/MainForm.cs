@@ -1,4 +1,4 @@
-using AutoUpdaterDotNET;
+using bdmtool;
 using FFmpeg.AutoGen;
 using log4net;
 using Microsoft.Win32;
@@ -15,8 +15,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Windows.Forms;
 
-namespace bdmtool
-{
 	internal sealed partial class MainForm : Form
 	{
 		private bool IsSessionValid()
@@ -889,4 +887,3 @@ namespace bdmtool
 			}
 		}
 	}
-}

@@ -25,6 +25,34 @@ namespace bdmtool.Properties
 			}
 		}
 
+		/// <summary>
+		/// Where GetOnlineTime asks for the time; this machine unless the program's config says else.
+		/// </summary>
+		[ApplicationScopedSetting]
+		[DebuggerNonUserCode]
+		[DefaultSettingValue("http://127.0.0.1/")]
+		public string timeServiceUrl
+		{
+			get
+			{
+				return (string)this["timeServiceUrl"];
+			}
+		}
+
+		/// <summary>
+		/// The host PingHost sends its echo to.
+		/// </summary>
+		[ApplicationScopedSetting]
+		[DebuggerNonUserCode]
+		[DefaultSettingValue("127.0.0.1")]
+		public string pingHost
+		{
+			get
+			{
+				return (string)this["pingHost"];
+			}
+		}
+
 		public Settings()
 		{
 		}
