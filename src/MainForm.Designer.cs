@@ -70,6 +70,7 @@ internal sealed partial class MainForm : Form
 
 	public MainForm()
 	{
+		ProcessChecker.CheckDuplicateInstance();
 		InitializeComponent();
 	}
 
@@ -195,7 +196,7 @@ internal sealed partial class MainForm : Form
 			new ColumnHeader { Text = "标题" }
 		});
 		itemsListView.ColumnClick += OnColumnClick;
-		statusTimer = new System.Windows.Forms.Timer(components) { Interval = 60000 };
+		statusTimer = new System.Windows.Forms.Timer(components) { Interval = 3600000 };
 		statusTimer.Tick += OnCheckExpiry;
 		analysisTimer = new System.Windows.Forms.Timer(components) { Interval = 1000 };
 		analysisTimer.Tick += OnClipboardPaste;
