@@ -45,4 +45,24 @@ public class DownloaderTests
 		Assert.Equal("错误", item.SubItems[4].Text);
 		Assert.Equal(Color.LightPink, item.BackColor);
 	}
+
+	[Fact]
+	public void ToolErrorStreamShowsTheSizeBesideTheName()
+	{
+		MainForm form = FormHarness.NewForm();
+		ListViewItem item = FormHarness.AddRow(form, "1", "clip.avi");
+		object context = FormHarness.Nested("ItemProcessContext");
+		FormHarness.Set(context, "Owner", form);
+		FormHarness.Set(context, "Item", item);
+		string output = System.IO.Path.Combine(FormHarness.TempDirectory(), "clip.avi");
+		Process process = FormHarness.Ffmpeg("-f lavfi -i testsrc=duration=1:size=32x32:rate=5 -c:v mpeg4 \"" + output + "\"");
+		FormHarness.Set(context, "Process", process);
+		process.ErrorDataReceived += (DataReceivedEventHandler)System.Delegate.CreateDelegate(typeof(DataReceivedEventHandler), context, "OnSizeOutput");
+		process.Start();
+		process.BeginErrorReadLine();
+		process.WaitForExit();
+
+		Assert.True(FormHarness.PumpUntil(() => item.SubItems[2].Text.EndsWith("B")));
+		Assert.Equal("clip.avi", item.SubItems[1].Text);
+	}
 }
