@@ -98,7 +98,7 @@ internal sealed partial class MainForm : Form
 
 	private bool WaitForProcessExit(Process process, int milliseconds)
 	{
-		return process.WaitForExit(milliseconds);
+		return ProcessHelper.bnn(process, milliseconds);
 	}
 
 	/// <summary>
