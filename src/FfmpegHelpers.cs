@@ -37,9 +37,9 @@ internal static class FfmpegHelpers {
   }
 
   public static unsafe string FormatTimeWithBase(long timestamp, AVRational* timeBase) {
-    // Unlike FormatTimestamp, this overload treats zero, not AV_NOPTS_VALUE, as the missing value.
+    // Like FormatTimestamp, this overload treats AV_NOPTS_VALUE as the missing value.
     // Other values are formatted with a looked-up format string.
-    if (timestamp == 0L) return ResourceStrings.LookupString(-139092569);
+    if (timestamp == ffmpeg.AV_NOPTS_VALUE) return ResourceStrings.LookupString(-139092569);
     return (RationalToDouble(timeBase) * timestamp).ToString(ResourceStrings.LookupString(-139092557));
   }
 

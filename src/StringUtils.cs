@@ -142,10 +142,15 @@ internal sealed class ProcessChecker
 		{
 			FileVersionInfo fileVersionInfo;
 			string productName = "BillDwTool";
+			using Process current = Process.GetCurrentProcess();
 			Process[] processes = Process.GetProcesses();
 			for (int i = 0; i < processes.Length; i++)
 			{
-				Process process = processes[i];
+				using Process process = processes[i];
+				if (process.Id == current.Id)
+				{
+					continue;
+				}
 				fileVersionInfo = null;
 				try
 				{
