@@ -33,7 +33,7 @@ internal sealed partial class MainForm : Form
 				{
 					return;
 				}
-				if (e.Data.Contains("GH010803.LRV: No such file or directory"))
+				if (e.Data.Contains(": No such file or directory"))
 				{
 					this.State = 1;
 					if (!this.Process.HasExited)
@@ -111,7 +111,7 @@ internal sealed partial class MainForm : Form
 				{
 					this.Context.Form.previewPanel.BeginInvoke(this.Context.ShowStart ?? (this.Context.ShowStart = new Action(this.Context.MarkRunning)));
 				}
-				if (lineContext.Path.StartsWith("Exiting normally") && lineContext.Path.Contains("Received signal"))
+				if (lineContext.Path.StartsWith("Exiting normally") && lineContext.Path.Contains("received signal"))
 				{
 					this.Context.Progress.SetProgress(0f);
 					string[] parts = lineContext.Path.Split(new char[]
@@ -123,7 +123,7 @@ internal sealed partial class MainForm : Form
 						if (part.Contains("MiB") || part.Contains("kbits/s") || part.Contains("KiB"))
 						{
 							float value = float.Parse(Regex.Match(part, this.Context.Form.numberPattern).Value);
-							string unit = part.Substring(part.Length - 3, 3);
+							string unit = part.Contains("kbits/s") ? "kbits/s" : part.Substring(part.Length - 3, 3);
 							if (!(unit == "MiB"))
 							{
 								if (unit == "kbits/s")
@@ -147,7 +147,10 @@ internal sealed partial class MainForm : Form
 						}
 					}
 				}
-				this.Process.Exited += this.ExitHandler ?? (this.ExitHandler = new EventHandler(this.OnProcessExited));
+				if (this.ExitHandler == null)
+				{
+					this.Process.Exited += this.ExitHandler = new EventHandler(this.OnProcessExited);
+				}
 			}
 			catch (Exception ex)
 			{
@@ -158,7 +161,7 @@ internal sealed partial class MainForm : Form
 		internal void OnProcessExited(object sender, EventArgs e)
 		{
 			this.Context.Form.activeProgress.Remove(this.Context.Progress);
-			if (this.Process.HasExited)
+			if (this.Process.HasExited && this.State == 0 && this.Process.ExitCode == 0)
 			{
 				this.Context.Form.previewPanel.Invoke(this.Context.ShowDone ?? (this.Context.ShowDone = new Action(this.Context.FinalizeItem)));
 			}

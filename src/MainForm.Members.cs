@@ -207,11 +207,13 @@ internal sealed partial class MainForm : Form
 			},
 			EnableRaisingEvents = true
 		};
+		handler.Process.Exited += handler.ExitHandler = new EventHandler(handler.OnProcessExited);
 		handler.Process.ErrorDataReceived += handler.OnDataReceived;
 		try
 		{
 			handler.Process.Start();
 			handler.Process.BeginErrorReadLine();
+			handler.Process.BeginOutputReadLine();
 		}
 		catch (Exception ex)
 		{

@@ -111,6 +111,7 @@ internal sealed partial class MainForm : Form
             outputContext.Process.ErrorDataReceived += outputContext.OnProcessOutput;
             outputContext.Process.Start();
             outputContext.Process.BeginErrorReadLine();
+            outputContext.Process.BeginOutputReadLine();
         }
 
         catch (Exception ex)
@@ -177,9 +178,10 @@ internal sealed partial class MainForm : Form
                 {
                     DirectoryInfo createdDir=Directory.CreateDirectory(Directory.GetCurrentDirectory()+ResourceStrings.LookupString (-139087060));
                     configStore.WriteValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139088777), createdDir.FullName);
+                    segmentDir=createdDir.FullName;
                 }
 
-                if(String.IsNullOrEmpty (configStore.ReadValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139088777))))
+                if(String.IsNullOrEmpty (configStore.ReadValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991))))
                 {
                     configStore.WriteValue(ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991), ResourceStrings.LookupString (-139097519));
                 }
@@ -347,7 +349,6 @@ internal sealed partial class MainForm : Form
         string folderName;
         string baseUrl;
         string source;
-        WebClient client;
         string lastPart;
         string startToken;
         bool result;
@@ -357,7 +358,7 @@ internal sealed partial class MainForm : Form
         try
         {
             int firstIndex=0;
-            client=new WebClient();
+            using WebClient client=new WebClient();
             string videoInit;
             string audioInit;
             string videoInitUrl;
@@ -413,6 +414,7 @@ internal sealed partial class MainForm : Form
                     Thread.Sleep (delay);
                     client.DownloadFile (videoUrl, targetDir+ResourceStrings.LookupString (-139090392)+videoSegment);
                     client.DownloadFile (audioUrl, targetDir+ResourceStrings.LookupString (-139090392)+audioSegment);
+                    delay=1;
                 }
 
                 catch (WebException webError)
@@ -425,6 +427,7 @@ internal sealed partial class MainForm : Form
                     Console.WriteLine(webError.Message);
                     delay=5000;
                     Thread.Sleep(delay);
+                    index--;
                     continue;
                 }
 
@@ -474,7 +477,7 @@ internal sealed partial class MainForm : Form
                 outputFile = directory + ResourceStrings.LookupString (-139087475);
             }
 
-            var process=new Process();
+            using var process=new Process();
             var startInfo=new ProcessStartInfo();
             startInfo.RedirectStandardInput=true;
             startInfo.RedirectStandardOutput=true;
@@ -634,6 +637,7 @@ internal sealed partial class MainForm : Form
                 {
                     if(appendNameMenuItem.Checked)
                     {
+                        title=ExtractTitle (title);
                         if(title !=string.Empty)
                         {
                             outputName=outputName+ResourceStrings.LookupString (-139089904)+title;
@@ -946,7 +950,7 @@ internal sealed partial class MainForm : Form
     {
         try
         {
-            var process=new Process();
+            using var process=new Process();
             process.StartInfo.FileName=ResourceStrings.LookupString (-139084639);
             process.StartInfo.Arguments=ResourceStrings.LookupString (-139084624);
             process.StartInfo.CreateNoWindow=true;

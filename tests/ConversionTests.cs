@@ -1,4 +1,6 @@
+using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -17,6 +19,9 @@ public class ConversionTests
 		object handler = FormHarness.Nested("ProcessHandler");
 		FormHarness.Set(handler, "Context", context);
 		FormHarness.Set(handler, "Process", process);
+		EventHandler exited = (EventHandler)System.Delegate.CreateDelegate(typeof(EventHandler), handler, "OnProcessExited");
+		FormHarness.Set(handler, "ExitHandler", exited);
+		process.Exited += exited;
 		return handler;
 	}
 
@@ -66,6 +71,29 @@ public class ConversionTests
 			Assert.True(FormHarness.PumpUntil(() => item.SubItems[4].Text == "完成"));
 			Assert.Equal("clip.mp4", item.SubItems[1].Text);
 			Assert.Equal(string.Empty, item.SubItems[3].Text);
+			Assert.Equal(0, FormHarness.Get(FormHarness.Get(form, "activeProgress"), "Count"));
+			EventHandler exited = (EventHandler)typeof(Process).GetField("onExited", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(process);
+			Assert.Single(exited.GetInvocationList());
+		}
+	}
+
+	[Fact]
+	public void MissingInputFileStopsTheRunUnfinished()
+	{
+		using (MainForm form = FormHarness.NewForm())
+		{
+			ListViewItem item = FormHarness.AddRow(form, "1", "clip.mp4");
+			Process process = FormHarness.Ffmpeg("-i no-such-input.mp4 -f null -");
+			object handler = NewHandler(form, item, process);
+			process.ErrorDataReceived += (DataReceivedEventHandler)System.Delegate.CreateDelegate(typeof(DataReceivedEventHandler), handler, "OnDataReceived");
+			process.Start();
+			process.BeginErrorReadLine();
+			FormHarness.PumpUntil(() => process.HasExited);
+			Stopwatch settle = Stopwatch.StartNew();
+			FormHarness.PumpUntil(() => settle.ElapsedMilliseconds > 1000);
+
+			Assert.Equal(1, FormHarness.Get(handler, "State"));
+			Assert.NotEqual("完成", item.SubItems[4].Text);
 			Assert.Equal(0, FormHarness.Get(FormHarness.Get(form, "activeProgress"), "Count"));
 		}
 	}

@@ -658,7 +658,7 @@ using System.Windows.Forms;
 				{
 					string folder = this.itemsListView.SelectedItems[0].SubItems[8].Text + ResourceStrings.LookupString(-139090392);
 					string originalPath = folder + this.itemsListView.SelectedItems[0].SubItems[1].Text;
-					string renamedPath = folder + this.itemsListView.SelectedItems[0].SubItems[5].Text + originalPath.Substring(originalPath.LastIndexOf(ResourceStrings.LookupString(-139098983)));
+					string renamedPath = folder + this.itemsListView.SelectedItems[0].SubItems[5].Text + (originalPath.Contains(ResourceStrings.LookupString(-139098983)) ? originalPath.Substring(originalPath.LastIndexOf(ResourceStrings.LookupString(-139098983))) : string.Empty);
 					bool isCompleted = this.itemsListView.SelectedItems[0].SubItems[4].Text.Contains(ResourceStrings.LookupString(-139092192));
 					if (isCompleted)
 					{
@@ -864,7 +864,7 @@ using System.Windows.Forms;
 						bool hasName = !string.IsNullOrEmpty(listViewItem.SubItems[5].Text);
 						if (hasName)
 						{
-							string name = listViewItem.SubItems[5].Text;
+							string name = this.NormalizeRecordText(listViewItem.SubItems[5].Text);
 							string timestamp = DateTime.Now.ToString(ResourceStrings.LookupString(-139092459));
 							string cmdText = ResourceStrings.LookupString(-139083154) + name + ResourceStrings.LookupString(-139083113) + timestamp + ResourceStrings.LookupString(-139083096) + data + ResourceStrings.LookupString(-139098890);
 							bool updated = this.database.ExecuteNonQuery(cmdText, new SQLiteParameter[0]) > 0;
