@@ -206,6 +206,7 @@ public sealed class DetailsForm : Form
         {
             AboutForm2 aboutForm = new AboutForm2();
             aboutForm.ShowDialog();
+            aboutForm.Dispose();
         }
         );
         AutoScaleDimensions = new SizeF(144f, 144f);

@@ -167,10 +167,10 @@ internal sealed class ScanResultsForm : Form {
         context.backupAddress = string.Empty;
         if (errorLines.Count > 0) {
             int checkedLines = 0;
-            // Walks backward from the newest line and inspects at most the last two. A later line
-            // wins over an earlier one of the same kind. Each line must hold at least two
-            // space-separated tokens, or indexing [1] throws.
-            for (int line = errorLines.Count - 1; line >= 0; line--) {
+            // Walks forward over the last two lines, so a later line wins over an earlier one of the
+            // same kind. Each line must hold at least two space-separated tokens, or indexing [1]
+            // throws.
+            for (int line = Math.Max(0, errorLines.Count - 2); line < errorLines.Count; line++) {
                 string address = errorLines[line].Trim().Split(' ')[0];
                 string kind = errorLines[line].Trim().Split(' ')[1];
                 if (kind.Contains(ResourceStrings.LookupString(-139130280))) {
@@ -203,7 +203,7 @@ internal sealed class ScanResultsForm : Form {
             // The address is the first token of the trimmed line. The kind comes from the
             // untrimmed split, so a leading space shifts which token parts[1] is.
             entry.address = line.Trim().Split(' ')[0];
-            entry.kind = parts[1].ToLower();
+            entry.kind = parts.Length > 1 ? parts[1].ToLower() : string.Empty;
             if (entry.kind.Contains(ResourceStrings.LookupString(-139132679))) {
                 entry.kind = ResourceStrings.LookupString(-139128906);
             }
@@ -348,7 +348,7 @@ internal sealed class ScanResultsForm : Form {
             }
             if (analyzeButton.Text == "解析参数") {
                 string query;
-                string previewQuery = "-c:v libx264 -an -t {0}  {1}preview_cut_video.mp4";
+                string previewQuery = string.Format("-c:v libx264 -an -t {0}  {1}preview_cut_video.mp4", 10, Application.StartupPath + "\\");
                 query = "mpeg1video";
                 if (clickCount == 5 && urlTextBox.Text.Contains("/api/views.do?")) {
                     query = "video/mp4";
@@ -364,20 +364,19 @@ internal sealed class ScanResultsForm : Form {
                     analyzeButton.Enabled = false;
                     statusLabel.Text = "正在中断分析...,请耐心等待...";
                     Process process = null;
-                    foreach (int processId in processIds) {
+                    foreach (int processId in processIds.ToArray()) {
                         try {
                             process = Process.GetProcessById(processId);
                         } catch (Exception ex) {
                             if (ex.Message.Contains(ResourceStrings.LookupString(-139132725))) {
                                 Diagnostics2.Log.Error((object)("解析参数结束了:" + ex.Message));
-                                continue;
                             }
+                            continue;
                         }
                         if (!process.HasExited && !ProcessHelper.bnn(process, new int?(3000))) {
                             try {
                                 process.Kill();
                                 analyzeButton.Text = "解析参数";
-                                MessageBox.Show("分析已停止", "提示框", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             } catch (Exception killError) {
                                 Diagnostics2.Log.Error((object)("错误1:" + killError.Message));
                                 MessageBox.Show(killError.Message);
@@ -580,15 +579,18 @@ internal sealed class ScanResultsForm : Form {
         }
         /// <summary>
         /// Each started process has its own watcher, so with two scans this runs twice. Each run
-        /// resets the button and fills rows from its own job.
+        /// waits for the last output lines, fills rows from its own job and drops its process id;
+        /// the button is reset once no scan is left.
         /// </summary>
         internal void OnProcessExited(object sender, EventArgs e) {
             try {
+                process.WaitForExit();
                 if (job.resetButtonAction == null) {
                     job.resetButtonAction = new Action(job.ResetRunButton);
                 }
                 // UI changes go through BeginInvoke because this handler does not run on the UI
                 // thread.
+                job.form.BeginInvoke(new Action(() => job.form.processIds.Remove(process.Id)));
                 job.form.BeginInvoke(job.resetButtonAction);
                 job.form.elapsedTimer.Stop();
                 job.form.FillRows(job.command, job.rowCount, job.matchLines, job.hostNames, job.errorLines);
@@ -610,8 +612,8 @@ internal sealed class ScanResultsForm : Form {
             if (job.hostName != string.Empty) {
                 int rowIndex = form.resultsGrid.Rows.Add();
                 DataGridViewCellCollection cells = form.resultsGrid.Rows[rowIndex].Cells;
-                job.rowCount++;
-                // rowCount is advanced before it is shown, so numbering starts at 1.
+                job.rowCount = rowIndex + 1;
+                // rowCount takes the row's place in the grid, so it follows the rows AddRow numbered.
                 cells[0].Value = job.rowCount;
                 cells[1].Value = form.videoName;
                 cells[2].Value = job.hostName;
@@ -681,7 +683,7 @@ internal sealed class ScanResultsForm : Form {
                     // also kept when both the URL and the line match extraPattern.
                     if (Regex.IsMatch(line, form.formatPattern)
                         || line.Contains(ResourceStrings.LookupString(-139132679))
-                        || Regex.IsMatch(form.urlTextBox.Text, form.extraPattern) && Regex.IsMatch(line, form.extraPattern)) {
+                        || Regex.IsMatch(command, form.extraPattern) && Regex.IsMatch(line, form.extraPattern)) {
                         matchLines.Add(line);
                     }
                 }
@@ -693,7 +695,9 @@ internal sealed class ScanResultsForm : Form {
             form.statusLabel.Text = ResourceStrings.LookupString(-139132622);
         }
         internal void ResetRunButton() {
-            form.analyzeButton.Text = "解析参数";
+            if (form.processIds.Count == 0) {
+                form.analyzeButton.Text = "解析参数";
+            }
         }
     }
     private sealed class ScanEntry {
