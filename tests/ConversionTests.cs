@@ -22,6 +22,7 @@ public class ConversionTests
 		EventHandler exited = (EventHandler)System.Delegate.CreateDelegate(typeof(EventHandler), handler, "OnProcessExited");
 		FormHarness.Set(handler, "ExitHandler", exited);
 		process.Exited += exited;
+		process.ErrorDataReceived += (DataReceivedEventHandler)System.Delegate.CreateDelegate(typeof(DataReceivedEventHandler), handler, "OnDataReceived");
 		return handler;
 	}
 
@@ -64,7 +65,6 @@ public class ConversionTests
 			ListViewItem item = FormHarness.AddRow(form, "1", "clip.mp4", string.Empty, "00:00:01");
 			Process process = FormHarness.Ffmpeg("-f lavfi -i testsrc=duration=1:size=32x32:rate=5 -f null -");
 			object handler = NewHandler(form, item, process);
-			process.ErrorDataReceived += (DataReceivedEventHandler)System.Delegate.CreateDelegate(typeof(DataReceivedEventHandler), handler, "OnDataReceived");
 			process.Start();
 			process.BeginErrorReadLine();
 
@@ -85,7 +85,6 @@ public class ConversionTests
 			ListViewItem item = FormHarness.AddRow(form, "1", "clip.mp4");
 			Process process = FormHarness.Ffmpeg("-i no-such-input.mp4 -f null -");
 			object handler = NewHandler(form, item, process);
-			process.ErrorDataReceived += (DataReceivedEventHandler)System.Delegate.CreateDelegate(typeof(DataReceivedEventHandler), handler, "OnDataReceived");
 			process.Start();
 			process.BeginErrorReadLine();
 			FormHarness.PumpUntil(() => process.HasExited);
