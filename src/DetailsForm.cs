@@ -35,12 +35,12 @@ public sealed class DetailsForm : Form
         InitializeComponent();
         // The owner's fields are read here, after InitializeComponent, so the controls exist
         // before Load fills them.
-        nameText = owner.bqc;
-        recordId = owner.bqg;
-        dateText = owner.bqd;
-        messageText = owner.bqh;
-        statusText = owner.bqe;
-        mode = owner.bqi;
+        nameText = owner.detailsName;
+        recordId = owner.detailsRecordId;
+        dateText = owner.detailsDate;
+        messageText = owner.detailsMessage;
+        statusText = owner.detailsStatus;
+        mode = owner.detailsMode;
     }
 
     /// <summary>

@@ -64,13 +64,13 @@ internal sealed partial class MainForm : Form
 	/// <summary>
 	/// The advanced setting ScanResultsForm needs before it lets a link be copied.
 	/// </summary>
-	internal string bqb = string.Empty;
-	internal string bqc = string.Empty;
-	internal string bqd = string.Empty;
-	internal string bqe = string.Empty;
-	internal int bqg;
-	internal string bqh = string.Empty;
-	internal int bqi;
+	internal string advancedSetting = string.Empty;
+	internal string detailsName = string.Empty;
+	internal string detailsDate = string.Empty;
+	internal string detailsStatus = string.Empty;
+	internal int detailsRecordId;
+	internal string detailsMessage = string.Empty;
+	internal int detailsMode;
 
 	/// <summary>
 	/// The converter, where FfmpegLoader keeps it.
@@ -96,11 +96,6 @@ internal sealed partial class MainForm : Form
 		return cancelFlag == 1 ? 1 : 0;
 	}
 
-	private bool WaitForProcessExit(Process process, int milliseconds)
-	{
-		return ProcessHelper.bnn(process, milliseconds);
-	}
-
 	/// <summary>
 	/// Doubles single quotes, so the text can stand inside a quoted SQL value.
 	/// </summary>
@@ -118,7 +113,7 @@ internal sealed partial class MainForm : Form
 	/// Tells the user what was copied; with state 1 the link that ends the message goes to the
 	/// clipboard first.
 	/// </summary>
-	internal void bzb(int kind, string message, int? state)
+	internal void ShowCopyMessage(int kind, string message, int? state)
 	{
 		const string copied = "已复制到系统剪贴板";
 		if (state == 1 && message.Contains(copied))
@@ -337,7 +332,7 @@ internal sealed partial class MainForm : Form
 				}
 				return;
 			}
-			if (!this.Owner.WaitForProcessExit(this.Process, 5000) || this.Process.ExitCode != 0)
+			if (!ProcessHelper.WaitForExit(this.Process, 5000) || this.Process.ExitCode != 0)
 			{
 				return;
 			}
@@ -401,7 +396,7 @@ internal sealed partial class MainForm : Form
 				}
 				return;
 			}
-			bool done = this.Parent.Owner.WaitForProcessExit(this.Process, 5000) && this.Process.ExitCode == 0;
+			bool done = ProcessHelper.WaitForExit(this.Process, 5000) && this.Process.ExitCode == 0;
 			this.Parent.Owner.previewPanel.BeginInvoke(done ? new Action(updater.MarkDone) : new Action(updater.MarkFailed));
 		}
 	}

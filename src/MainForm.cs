@@ -271,7 +271,7 @@ internal sealed partial class MainForm : Form
                     else
                     {
                         Diagnostics2.Log.Info(item.SubItems [1].Text+ResourceStrings.LookupString (-139086943)+ item.SubItems [5].Text);
-                        if (WaitForProcessExit (process, 5000)==false)
+                        if (ProcessHelper.WaitForExit (process, 5000)==false)
                         {
                             try
                             {

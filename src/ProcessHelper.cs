@@ -6,7 +6,7 @@ internal static class ProcessHelper
 	/// Waits for the process to exit for at most the given milliseconds, or without end when none
 	/// is given; true when it has exited.
 	/// </summary>
-	internal static bool bnn(Process process, int? milliseconds)
+	internal static bool WaitForExit(Process process, int? milliseconds)
 	{
 		if (milliseconds.HasValue)
 		{

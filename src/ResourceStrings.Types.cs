@@ -18,8 +18,8 @@ internal static partial class ResourceStrings {
 /// <summary>
 /// One part of the session key. Without the table there is no key to match, so the part is zero.
 /// </summary>
-internal static class fq {
-  internal static uint bnx() => 0u;
+internal static class ResourceKeyPart {
+  internal static uint Value() => 0u;
 }
 
 internal interface IIterable<T> {

@@ -154,7 +154,7 @@ internal static partial class ResourceStrings {
           key ^= 699047771 + seedA ^ seedB;
           // entropy is cleared so the constructor's contribution enters exactly one session key.
           ResourceStrings.entropy = 0;
-          key ^= (int) (uint) fq.bnx();
+          key ^= (int) (uint) ResourceKeyPart.Value();
           key ^= -1344450328 - seedA - seedB;
           int mixInput = key ^ (seedA ^ -1975637917) + seedB;
           int mix = mixInput * (seedA + -430918647 ^ seedB) % ((403242645 ^ seedA) - seedB);

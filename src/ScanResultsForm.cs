@@ -66,7 +66,7 @@ internal sealed class ScanResultsForm : Form {
         bool enabled = false;
         try
         {
-            if (mainForm.bqb == string.Empty || mainForm.bqb == string.Empty)
+            if (mainForm.advancedSetting == string.Empty)
             {
                 resultsGrid.ClipboardCopyMode = DataGridViewClipboardCopyMode.Disable;
                 enabled = false;
@@ -264,11 +264,11 @@ internal sealed class ScanResultsForm : Form {
             string message = format + "  的内容已复制到系统剪贴板" + link;
             if (link != string.Empty) {
                 // 复制
-                mainForm.bzb(1, message, new int?(1));
+                mainForm.ShowCopyMessage(1, message, 1);
                 return;
             } 
                 // 复制
-                mainForm.bzb(1, message, new int?(0));
+                mainForm.ShowCopyMessage(1, message, 0);
         }
     }
     private void UrlTextBox_Click(object sender, EventArgs e) {
@@ -373,7 +373,7 @@ internal sealed class ScanResultsForm : Form {
                             }
                             continue;
                         }
-                        if (!process.HasExited && !ProcessHelper.bnn(process, new int?(3000))) {
+                        if (!process.HasExited && !ProcessHelper.WaitForExit(process, 3000)) {
                             try {
                                 process.Kill();
                                 analyzeButton.Text = "解析参数";
