@@ -5,8 +5,7 @@ using System.Text;
 
 /// <summary>
 /// The INI settings file behind MainForm.configStore: [section] lines and key=value lines. A value
-/// that is not there reads as an empty string. Read/Write and ReadValue/WriteValue are the same
-/// store under the two sets of names its callers use.
+/// that is not there reads as an empty string.
 /// </summary>
 internal sealed class IniFile
 {
@@ -75,15 +74,5 @@ internal sealed class IniFile
 			}
 		}
 		File.WriteAllLines(path, lines, Encoding.UTF8);
-	}
-
-	public string ReadValue(string section, string key)
-	{
-		return Read(section, key);
-	}
-
-	public void WriteValue(string section, string key, string value)
-	{
-		Write(section, key, value);
 	}
 }

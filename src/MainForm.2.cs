@@ -45,19 +45,19 @@ internal sealed partial class MainForm : Form
 				if (e.Data.Contains("Conversion failed!"))
 				{
 					this.State = 3;
-					this.Context.Form.previewPanel.Invoke(this.Context.ShowError ?? (this.Context.ShowError = new Action(this.Context.MarkPending)));
+					this.Context.Form.itemsListView.Invoke(this.Context.ShowError ?? (this.Context.ShowError = new Action(this.Context.MarkPending)));
 					return;
 				}
 				if (e.Data.Contains("already exists. Exiting."))
 				{
 					this.State = 3;
-					this.Context.Form.previewPanel.Invoke(this.Context.ShowWarning ?? (this.Context.ShowWarning = new Action(this.Context.MarkFailedItem)));
+					this.Context.Form.itemsListView.Invoke(this.Context.ShowWarning ?? (this.Context.ShowWarning = new Action(this.Context.MarkFailedItem)));
 					return;
 				}
 				lineContext.Path = e.Data;
 				if (lineContext.Path.Contains("imponderable value"))
 				{
-					this.Context.Form.previewPanel.BeginInvoke(new Action(lineContext.ParsePath));
+					this.Context.Form.itemsListView.BeginInvoke(new Action(lineContext.ParsePath));
 					return;
 				}
 				lineContext.Path = new Regex(".000000:.:.*.:").Replace(lineContext.Path, "");
@@ -104,12 +104,12 @@ internal sealed partial class MainForm : Form
 						updater.ResultText = "fps:" + this.Lines[speedIndex].Substring(startIndex, length) + "X";
 					}
 					this.Context.Comment = this.Lines[1];
-					this.Context.Form.previewPanel.BeginInvoke(new Action(updater.UpdateRow));
+					this.Context.Form.itemsListView.BeginInvoke(new Action(updater.UpdateRow));
 				}
 				this.Context.Progress.SetProgress(this.Context.Speed);
 				if (lineContext.Path.StartsWith("Output #0"))
 				{
-					this.Context.Form.previewPanel.BeginInvoke(this.Context.ShowStart ?? (this.Context.ShowStart = new Action(this.Context.MarkRunning)));
+					this.Context.Form.itemsListView.BeginInvoke(this.Context.ShowStart ?? (this.Context.ShowStart = new Action(this.Context.MarkRunning)));
 				}
 				if (lineContext.Path.StartsWith("Exiting normally") && lineContext.Path.Contains("received signal"))
 				{
@@ -163,7 +163,7 @@ internal sealed partial class MainForm : Form
 			this.Context.Form.activeProgress.Remove(this.Context.Progress);
 			if (this.Process.HasExited && this.State == 0 && this.Process.ExitCode == 0)
 			{
-				this.Context.Form.previewPanel.Invoke(this.Context.ShowDone ?? (this.Context.ShowDone = new Action(this.Context.FinalizeItem)));
+				this.Context.Form.itemsListView.Invoke(this.Context.ShowDone ?? (this.Context.ShowDone = new Action(this.Context.FinalizeItem)));
 			}
 		}
 	}

@@ -74,17 +74,6 @@ internal sealed partial class MainForm : Form
 		InitializeComponent();
 	}
 
-	/// <summary>
-	/// The list of rows; MainForm.cs and MainForm.2.cs name it previewPanel.
-	/// </summary>
-	private ListView previewPanel
-	{
-		get
-		{
-			return itemsListView;
-		}
-	}
-
 	protected override void Dispose(bool disposing)
 	{
 		if (disposing && components != null)

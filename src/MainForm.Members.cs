@@ -145,7 +145,7 @@ internal sealed partial class MainForm : Form
 		{
 			return;
 		}
-		ListViewItem item = new ListViewItem((previewPanel.Items.Count + 1).ToString());
+		ListViewItem item = new ListViewItem((itemsListView.Items.Count + 1).ToString());
 		item.SubItems.AddRange(new string[]
 		{
 			outputName + ResourceStrings.LookupString(-139098983) + extensionComboBox.Text,
@@ -158,7 +158,7 @@ internal sealed partial class MainForm : Form
 			OutputDirectoryBox.Text,
 			ExtractTitle(string.Empty)
 		});
-		previewPanel.Items.Add(item);
+		itemsListView.Items.Add(item);
 		if (!string.IsNullOrEmpty(arguments))
 		{
 			RunItemDownload(item, arguments, mode);
@@ -182,8 +182,8 @@ internal sealed partial class MainForm : Form
 		context.Url = sourceUrl;
 		context.Name = outputName;
 		context.Title = item.SubItems[1].Text;
-		context.DoneBackColor = ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString(-139091393), ResourceStrings.LookupString(-139091116)));
-		context.DoneForeColor = ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString(-139091393), ResourceStrings.LookupString(-139091049)));
+		context.DoneBackColor = ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString(-139091393), ResourceStrings.LookupString(-139091116)));
+		context.DoneForeColor = ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString(-139091393), ResourceStrings.LookupString(-139091049)));
 		context.Progress = new ProgressState();
 		activeProgress.Add(context.Progress);
 		ProcessHandler handler = new ProcessHandler();
@@ -309,7 +309,7 @@ internal sealed partial class MainForm : Form
 				ItemSizeUpdater updater = new ItemSizeUpdater();
 				updater.Item = this.Item;
 				updater.Size = size.Groups[1].Value;
-				this.Owner.previewPanel.BeginInvoke(new Action(updater.ApplySize));
+				this.Owner.itemsListView.BeginInvoke(new Action(updater.ApplySize));
 			}
 		}
 
@@ -328,7 +328,7 @@ internal sealed partial class MainForm : Form
 					info.Context = this;
 					info.Text = time.Groups[1].Value;
 					info.Value = TimeSpan.Parse(info.Text).TotalSeconds;
-					this.Owner.previewPanel.BeginInvoke(new Action(() => info.Context.Item.SubItems[3].Text = info.Text));
+					this.Owner.itemsListView.BeginInvoke(new Action(() => info.Context.Item.SubItems[3].Text = info.Text));
 				}
 				return;
 			}
@@ -340,7 +340,7 @@ internal sealed partial class MainForm : Form
 			refresher.Form = this.Owner;
 			refresher.Item = this.Item;
 			refresher.Process = this.Process;
-			this.Owner.previewPanel.BeginInvoke(new Action(() =>
+			this.Owner.itemsListView.BeginInvoke(new Action(() =>
 			{
 				this.Item.SubItems[4].Text = "完成";
 				this.Item.BackColor = this.okBack;
@@ -392,12 +392,12 @@ internal sealed partial class MainForm : Form
 				if (time.Success)
 				{
 					updater.Path = time.Groups[1].Value;
-					this.Parent.Owner.previewPanel.BeginInvoke(new Action(updater.SetPathText));
+					this.Parent.Owner.itemsListView.BeginInvoke(new Action(updater.SetPathText));
 				}
 				return;
 			}
 			bool done = ProcessHelper.WaitForExit(this.Process, 5000) && this.Process.ExitCode == 0;
-			this.Parent.Owner.previewPanel.BeginInvoke(done ? new Action(updater.MarkDone) : new Action(updater.MarkFailed));
+			this.Parent.Owner.itemsListView.BeginInvoke(done ? new Action(updater.MarkDone) : new Action(updater.MarkFailed));
 		}
 	}
 }

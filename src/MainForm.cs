@@ -16,12 +16,12 @@ internal sealed partial class MainForm : Form
         context.Owner = this;
         context.Item = item;
         context.mode = mode;
-        Color startBack=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
-        Color errorBack=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
-        context.okBack=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
-        Color startFore=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
-        Color errorFore=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
-        context.okFore=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
+        Color startBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
+        Color errorBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
+        context.okBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
+        Color startFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
+        Color errorFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
+        context.okFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
         context.Process = new Process
         {
             StartInfo = new ProcessStartInfo
@@ -73,12 +73,12 @@ internal sealed partial class MainForm : Form
         context.Owner = this;
         context.Item = item;
         context.mode = mode;
-        context.okBack=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
-        context.idleBack=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
-        context.failBack=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
-        context.okFore=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
-        context.idleFore=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
-        context.failFore=ColorTranslator.FromHtml(configStore.ReadValue(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
+        context.okBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
+        context.idleBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
+        context.failBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
+        context.okFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
+        context.idleFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
+        context.failFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
         string source;
         string extraArgs=ResourceStrings.LookupString (-139091750);
         source=sourceUrl;
@@ -165,7 +165,7 @@ internal sealed partial class MainForm : Form
                     totalSeconds=hours+minutes+seconds;
                 }
 
-                segmentLength=int.Parse (configStore.ReadValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139091990)));
+                segmentLength=int.Parse (configStore.Read (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139091990)));
                 if (segmentLength==0)
                 {
                     segmentLength=1;
@@ -173,20 +173,20 @@ internal sealed partial class MainForm : Form
 
                 segmentCount=totalSeconds/segmentLength;
                 double exactCount=totalSeconds/(double)segmentLength;
-                segmentDir=configStore.ReadValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139088777));
+                segmentDir=configStore.Read (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139088777));
                 if(string.IsNullOrEmpty (segmentDir))
                 {
                     DirectoryInfo createdDir=Directory.CreateDirectory(Directory.GetCurrentDirectory()+ResourceStrings.LookupString (-139087060));
-                    configStore.WriteValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139088777), createdDir.FullName);
+                    configStore.Write (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139088777), createdDir.FullName);
                     segmentDir=createdDir.FullName;
                 }
 
-                if(String.IsNullOrEmpty (configStore.ReadValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991))))
+                if(String.IsNullOrEmpty (configStore.Read (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991))))
                 {
-                    configStore.WriteValue(ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991), ResourceStrings.LookupString (-139097519));
+                    configStore.Write(ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991), ResourceStrings.LookupString (-139097519));
                 }
 
-                splitFlag=int.Parse (configStore.ReadValue (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991)));
+                splitFlag=int.Parse (configStore.Read (ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139090991)));
                 extension=sourcePath.Substring (sourcePath.LastIndexOf (ResourceStrings.LookupString (-139098983)));
                 fileName=item.SubItems [1].Text;
                 baseName=item.SubItems [1].Text.Substring (0,fileName.LastIndexOf (ResourceStrings.LookupString (-139098983)));
@@ -733,7 +733,7 @@ internal sealed partial class MainForm : Form
                 result=true;
             }
             
-            foreach (ListViewItem listItem in previewPanel.Items)
+            foreach (ListViewItem listItem in itemsListView.Items)
             {
                 if(listItem.SubItems [1].Text==outputName+ResourceStrings.LookupString (-139098983)+ extensionComboBox.Text)
                 {
@@ -860,7 +860,7 @@ internal sealed partial class MainForm : Form
 
             else if (mode==2)
             {
-                directory = new DirectoryInfo(configStore.ReadValue(ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139091767)));
+                directory = new DirectoryInfo(configStore.Read(ResourceStrings.LookupString (-139092002), ResourceStrings.LookupString (-139091767)));
             }
 
             foreach (FileInfo file in directory.GetFiles())

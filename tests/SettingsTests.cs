@@ -33,7 +33,7 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void IniStoreKeepsValuesBySectionUnderBothSetsOfNames()
+	public void IniStoreKeepsValuesBySection()
 	{
 		string path = Path.Combine(FormHarness.TempDirectory(), "config.ini");
 		IniFile store = new IniFile(path);
@@ -41,13 +41,13 @@ public class SettingsTests
 		Assert.Equal(string.Empty, store.Read("main", "dir"));
 
 		store.Write("main", "dir", "/videos");
-		store.WriteValue("colors", "done", "White");
+		store.Write("colors", "done", "White");
 		store.Write("main", "mode", "1");
 		store.Write("main", "dir", "/other");
 
 		IniFile reopened = new IniFile(path);
 		Assert.True(reopened.Exists());
-		Assert.Equal("/other", reopened.ReadValue("main", "dir"));
+		Assert.Equal("/other", reopened.Read("main", "dir"));
 		Assert.Equal("1", reopened.Read("main", "mode"));
 		Assert.Equal("White", reopened.Read("colors", "done"));
 		Assert.Equal(string.Empty, reopened.Read("colors", "dir"));
