@@ -186,8 +186,8 @@ internal sealed partial class MainForm : Form
 			ItemStyleContext style = this.Context.Parent;
 			ListViewItem item = style.Item;
 			item.SubItems[4].Text = "完成";
-			item.BackColor = style.failBack;
-			item.ForeColor = style.failFore;
+			item.BackColor = style.doneBack;
+			item.ForeColor = style.doneFore;
 			item.SubItems[7].Text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 			style.Owner.SplitDownloadedFile(item, this.Context.Process, style.mode);
 			Diagnostics2.Log.Info("导出成功：" + item.SubItems[1].Text + "，文件：" + this.FileName);
@@ -203,8 +203,8 @@ internal sealed partial class MainForm : Form
 			ListViewItem item = style.Item;
 			Diagnostics2.Log.Info("导出失败：" + item.SubItems[1].Text + "，路径：" + this.FileName);
 			item.SubItems[4].Text = "错误";
-			item.BackColor = style.idleBack;
-			item.ForeColor = style.idleFore;
+			item.BackColor = style.errorBack;
+			item.ForeColor = style.errorFore;
 			if (style.Owner.showMessagesMenuItem.Checked)
 			{
 				MessageBox.Show(item.SubItems[1].Text + " 处理失败！", "失败", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

@@ -290,9 +290,9 @@ internal sealed partial class MainForm : Form
 
 		public Process Process;
 
-		public Color okBack;
+		public Color doneBack;
 
-		public Color okFore;
+		public Color doneFore;
 
 		/// <summary>
 		/// The tool's error stream: each "size=" it reports goes to the row.
@@ -317,7 +317,7 @@ internal sealed partial class MainForm : Form
 		/// The tool's output stream: "out_time=" progress goes to the row; at its end a tool that
 		/// exited well marks the row done and hands the file to the splitter.
 		/// </summary>
-		internal void OnErrorOutput(object sender, DataReceivedEventArgs e)
+		internal void OnProgressOutput(object sender, DataReceivedEventArgs e)
 		{
 			if (e.Data != null)
 			{
@@ -343,8 +343,8 @@ internal sealed partial class MainForm : Form
 			this.Owner.itemsListView.BeginInvoke(new Action(() =>
 			{
 				this.Item.SubItems[4].Text = "完成";
-				this.Item.BackColor = this.okBack;
-				this.Item.ForeColor = this.okFore;
+				this.Item.BackColor = this.doneBack;
+				this.Item.ForeColor = this.doneFore;
 				refresher.Run();
 			}));
 		}
@@ -358,17 +358,17 @@ internal sealed partial class MainForm : Form
 
 		public int mode;
 
-		public Color okBack;
+		public Color startBack;
 
-		public Color idleBack;
+		public Color errorBack;
 
-		public Color failBack;
+		public Color doneBack;
 
-		public Color okFore;
+		public Color startFore;
 
-		public Color idleFore;
+		public Color errorFore;
 
-		public Color failFore;
+		public Color doneFore;
 	}
 
 	private sealed class ItemContext

@@ -18,10 +18,10 @@ internal sealed partial class MainForm : Form
         context.mode = mode;
         Color startBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
         Color errorBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
-        context.okBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
+        context.doneBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
         Color startFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
         Color errorFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
-        context.okFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
+        context.doneFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
         context.Process = new Process
         {
             StartInfo = new ProcessStartInfo
@@ -37,7 +37,7 @@ internal sealed partial class MainForm : Form
         };
         if (logErrorsMenuItem.Checked)
             context.Process.ErrorDataReceived += context.OnSizeOutput;
-        context.Process.OutputDataReceived += context.OnErrorOutput;
+        context.Process.OutputDataReceived += context.OnProgressOutput;
 
         try
         {
@@ -73,12 +73,12 @@ internal sealed partial class MainForm : Form
         context.Owner = this;
         context.Item = item;
         context.mode = mode;
-        context.okBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
-        context.idleBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
-        context.failBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
-        context.okFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
-        context.idleFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
-        context.failFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
+        context.startBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139093057)));
+        context.errorBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091377)));
+        context.doneBack=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091116)));
+        context.startFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091096)));
+        context.errorFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091074)));
+        context.doneFore=ColorTranslator.FromHtml(configStore.Read(ResourceStrings.LookupString (-139091393), ResourceStrings.LookupString (-139091049)));
         string source;
         string extraArgs=ResourceStrings.LookupString (-139091750);
         source=sourceUrl;

@@ -13,8 +13,8 @@ public class DownloaderTests
 		FormHarness.Set(style, "Owner", form);
 		FormHarness.Set(style, "Item", item);
 		FormHarness.Set(style, "mode", 2);
-		FormHarness.Set(style, "failBack", Color.LightGreen);
-		FormHarness.Set(style, "idleBack", Color.LightPink);
+		FormHarness.Set(style, "doneBack", Color.LightGreen);
+		FormHarness.Set(style, "errorBack", Color.LightPink);
 		object context = FormHarness.Nested("ItemContext");
 		FormHarness.Set(context, "Parent", style);
 		Process process = FormHarness.Ffmpeg(arguments);
