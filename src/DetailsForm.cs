@@ -204,7 +204,7 @@ public sealed class DetailsForm : Form
         aboutLinkLabel.Text = ResourceStrings.LookupString(-139070745);
         aboutLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler((sender, e) =>
         {
-            AboutForm2 aboutForm = new AboutForm2();
+            AboutForm aboutForm = new AboutForm();
             aboutForm.ShowDialog();
             aboutForm.Dispose();
         }

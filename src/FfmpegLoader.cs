@@ -36,7 +36,7 @@ public sealed class FfmpegLoader {
     } catch (Exception ex) {
       // Failures, including unsupported platforms, are only logged. The path getters below
       // rethrow.
-      Diagnostics2.Log.Error(ResourceStrings.LookupString(-139092758) + ex.Message);
+      Diagnostics.Log.Error(ResourceStrings.LookupString(-139092758) + ex.Message);
     }
   }
 
@@ -45,7 +45,7 @@ public sealed class FfmpegLoader {
       // Relative path, not anchored to the directory found by ConfigureRootPath.
       return Path.Combine(ResourceStrings.LookupString(-139092832), ResourceStrings.LookupString(-139092817), Environment.Is64BitProcess ? ResourceStrings.LookupString(-139092797) : ResourceStrings.LookupString(-139092807), ResourceStrings.LookupString(-139092735));
     } catch (Exception ex) {
-      Diagnostics2.Log.Error(ResourceStrings.LookupString(-139092718) + ex.Message);
+      Diagnostics.Log.Error(ResourceStrings.LookupString(-139092718) + ex.Message);
       throw;
     }
   }
@@ -54,7 +54,7 @@ public sealed class FfmpegLoader {
     try {
       return Path.Combine(ResourceStrings.LookupString(-139092832), ResourceStrings.LookupString(-139092817), Environment.Is64BitProcess ? ResourceStrings.LookupString(-139092797) : ResourceStrings.LookupString(-139092807), ResourceStrings.LookupString(-139092693));
     } catch (Exception ex) {
-      Diagnostics2.Log.Error(ResourceStrings.LookupString(-139092718) + ex.Message);
+      Diagnostics.Log.Error(ResourceStrings.LookupString(-139092718) + ex.Message);
       throw;
     }
   }

@@ -22,8 +22,8 @@ internal sealed class FlickerFreeListView : ListView
 		}
 		catch (Exception ex)
 		{
-			Diagnostics2.Log.Warn(ex.Message);
-			Diagnostics2.Log.Error(ex);
+			Diagnostics.Log.Warn(ex.Message);
+			Diagnostics.Log.Error(ex);
 			MessageBox.Show(ex.Message);
 		}
 	}

@@ -214,7 +214,7 @@ internal sealed partial class MainForm : Form
 		{
 			activeProgress.Remove(context.Progress);
 			item.SubItems[4].Text = "错误";
-			Diagnostics2.Log.Error(ex);
+			Diagnostics.Log.Error(ex);
 		}
 	}
 

@@ -61,7 +61,7 @@ internal sealed partial class MainForm : Form
                 MessageBox.Show (context.Item.SubItems [1].Text+ResourceStrings.LookupString (-139087255), ResourceStrings.LookupString (-139090708), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
 
-            Diagnostics2.Log.Error (ResourceStrings.LookupString (-139087194)+ex);
+            Diagnostics.Log.Error (ResourceStrings.LookupString (-139087194)+ex);
         }
 
         return;
@@ -116,7 +116,7 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error(ex.Message);
+            Diagnostics.Log.Error(ex.Message);
             MessageBox.Show(ResourceStrings.LookupString(-139087115) + ex.Message);
         }
 
@@ -222,10 +222,10 @@ internal sealed partial class MainForm : Form
                         try
                         {
                             File.Move (sourcePath, targetPath);
-                            Diagnostics2.Log.Info (ResourceStrings.LookupString (-139087041)+sourcePath+ResourceStrings.LookupString (-139087014)+targetPath);
+                            Diagnostics.Log.Info (ResourceStrings.LookupString (-139087041)+sourcePath+ResourceStrings.LookupString (-139087014)+targetPath);
                             if (splitFlag==0)
                             {
-                                Diagnostics2.Log.Info (ResourceStrings.LookupString (-139086995));
+                                Diagnostics.Log.Info (ResourceStrings.LookupString (-139086995));
                                 for (firstIndex=0; firstIndex<segmentCount; firstIndex++)
                                 {
                                     startSecond=firstIndex*segmentLength;
@@ -237,7 +237,7 @@ internal sealed partial class MainForm : Form
 
                         catch (Exception moveError)
                         {
-                            Diagnostics2.Log.Error (ResourceStrings.LookupString (-139086962)+moveError.Message);
+                            Diagnostics.Log.Error (ResourceStrings.LookupString (-139086962)+moveError.Message);
                         }
 
                         return;
@@ -248,10 +248,10 @@ internal sealed partial class MainForm : Form
                         try
                         {
                             File.Move (sourcePath, targetPath);
-                            Diagnostics2.Log.Info (ResourceStrings.LookupString (-139087041)+sourcePath+ResourceStrings.LookupString (-139087014)+targetPath);
+                            Diagnostics.Log.Info (ResourceStrings.LookupString (-139087041)+sourcePath+ResourceStrings.LookupString (-139087014)+targetPath);
                             if (splitFlag==0)
                             {
-                                Diagnostics2.Log.Info (ResourceStrings.LookupString (-139086995));
+                                Diagnostics.Log.Info (ResourceStrings.LookupString (-139086995));
                                 for (secondIndex=0; secondIndex<segmentCount; secondIndex++)
                                 {
                                     startSecond=secondIndex*segmentLength;
@@ -263,14 +263,14 @@ internal sealed partial class MainForm : Form
 
                         catch (Exception moveError)
                         {
-                            Diagnostics2.Log.Error (ResourceStrings.LookupString (-139086962)+moveError.Message);
+                            Diagnostics.Log.Error (ResourceStrings.LookupString (-139086962)+moveError.Message);
                         }
 
                     }
 
                     else
                     {
-                        Diagnostics2.Log.Info(item.SubItems [1].Text+ResourceStrings.LookupString (-139086943)+ item.SubItems [5].Text);
+                        Diagnostics.Log.Info(item.SubItems [1].Text+ResourceStrings.LookupString (-139086943)+ item.SubItems [5].Text);
                         if (ProcessHelper.WaitForExit (process, 5000)==false)
                         {
                             try
@@ -280,7 +280,7 @@ internal sealed partial class MainForm : Form
 
                             catch (Exception killError)
                             {
-                                Diagnostics2.Log.Error (ResourceStrings.LookupString (-139086894)+killError.Message);
+                                Diagnostics.Log.Error (ResourceStrings.LookupString (-139086894)+killError.Message);
                             }
 
                         }
@@ -288,7 +288,7 @@ internal sealed partial class MainForm : Form
                         try
                         {
                             File.Move(sourcePath, targetPath);
-                            Diagnostics2.Log.Info (ResourceStrings.LookupString (-139086869)+sourcePath+ResourceStrings.LookupString (-139087014)+targetPath);
+                            Diagnostics.Log.Info (ResourceStrings.LookupString (-139086869)+sourcePath+ResourceStrings.LookupString (-139087014)+targetPath);
                             if (splitFlag==0)
                             {
                                 for (thirdIndex=0; thirdIndex<segmentCount; thirdIndex++)
@@ -303,7 +303,7 @@ internal sealed partial class MainForm : Form
 
                         catch (Exception moveError)
                         {
-                            Diagnostics2.Log.Error (ResourceStrings.LookupString (-139087870)+moveError.Message);
+                            Diagnostics.Log.Error (ResourceStrings.LookupString (-139087870)+moveError.Message);
                         }
 
                     }
@@ -333,7 +333,7 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error (ResourceStrings.LookupString (-139092853)+ex.Message);
+            Diagnostics.Log.Error (ResourceStrings.LookupString (-139092853)+ex.Message);
         }
 
     }
@@ -761,7 +761,7 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error (ex.Message);
+            Diagnostics.Log.Error (ex.Message);
             MessageBox.Show((ex.ToString ()??string.Empty));
             return result=false;
         }
@@ -839,7 +839,7 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error (ResourceStrings.LookupString (-139084747)+ex.Message);
+            Diagnostics.Log.Error (ResourceStrings.LookupString (-139084747)+ex.Message);
             MessageBox.Show(ResourceStrings.LookupString (-139084722)+ex.Message);
             return suffix;
         }
@@ -899,8 +899,8 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error(ex.ToString());
-            Diagnostics2.Log.Fatal(ex.ToString());
+            Diagnostics.Log.Error(ex.ToString());
+            Diagnostics.Log.Fatal(ex.ToString());
             MessageBox.Show(ex.Message);
             return result = false;
         }
@@ -915,7 +915,7 @@ internal sealed partial class MainForm : Form
             versionCode=WindowsVersionHelper.GetWindowsVersion();
             if(PingHost()==false)
             {
-                Diagnostics2.Log.Info(ResourceStrings.LookupString (-139084697));
+                Diagnostics.Log.Info(ResourceStrings.LookupString (-139084697));
             }
 
             LoadSettings();
@@ -940,7 +940,7 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error(ResourceStrings.LookupString (-139084656)+ex.Message);
+            Diagnostics.Log.Error(ResourceStrings.LookupString (-139084656)+ex.Message);
             MessageBox.Show(ResourceStrings.LookupString (-139084656)+ex.Message);
         }
 
@@ -964,7 +964,7 @@ internal sealed partial class MainForm : Form
 
         catch (Exception ex)
         {
-            Diagnostics2.Log.Error(ResourceStrings.LookupString (-139084609)+ex);
+            Diagnostics.Log.Error(ResourceStrings.LookupString (-139084609)+ex);
             return string.Empty;
         }
 

@@ -78,7 +78,7 @@ internal sealed class ScanResultsForm : Form {
             }
         } catch (Exception ex) {
             enabled = false;
-            Diagnostics2.Log.Error((object)("  解析参数粘贴模式错误:" + ex.Message));
+            Diagnostics.Log.Error((object)("  解析参数粘贴模式错误:" + ex.Message));
         }
         return enabled;
     }
@@ -149,7 +149,7 @@ internal sealed class ScanResultsForm : Form {
             // StartScan call adds one id.
             processIds.Add(watcher.process.Id);
         } catch (Exception ex) {
-            Diagnostics2.Log.Error(ResourceStrings.LookupString(-139130297) + (ex == null ? null : ex.ToString()));
+            Diagnostics.Log.Error(ResourceStrings.LookupString(-139130297) + (ex == null ? null : ex.ToString()));
         }
     }
     /// <summary>
@@ -240,7 +240,7 @@ internal sealed class ScanResultsForm : Form {
             }
             return supported;
         } catch (Exception ex) {
-            Diagnostics2.Log.Error((object)("视频地址不可用:" + ex.ToString()));
+            Diagnostics.Log.Error((object)("视频地址不可用:" + ex.ToString()));
             return false;
         }
     }
@@ -369,7 +369,7 @@ internal sealed class ScanResultsForm : Form {
                             process = Process.GetProcessById(processId);
                         } catch (Exception ex) {
                             if (ex.Message.Contains(ResourceStrings.LookupString(-139132725))) {
-                                Diagnostics2.Log.Error((object)("解析参数结束了:" + ex.Message));
+                                Diagnostics.Log.Error((object)("解析参数结束了:" + ex.Message));
                             }
                             continue;
                         }
@@ -378,7 +378,7 @@ internal sealed class ScanResultsForm : Form {
                                 process.Kill();
                                 analyzeButton.Text = "解析参数";
                             } catch (Exception killError) {
-                                Diagnostics2.Log.Error((object)("错误1:" + killError.Message));
+                                Diagnostics.Log.Error((object)("错误1:" + killError.Message));
                                 MessageBox.Show(killError.Message);
                             }
                         }
@@ -387,7 +387,7 @@ internal sealed class ScanResultsForm : Form {
                     analyzeButton.Text = "解析参数";
                     MessageBox.Show("分析已停止", "提示框", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 } catch (Exception stopError) {
-                    Diagnostics2.Log.Error((object)("错误1:" + stopError.Message));
+                    Diagnostics.Log.Error((object)("错误1:" + stopError.Message));
                     MessageBox.Show(stopError.Message);
                 }
             }
@@ -574,7 +574,7 @@ internal sealed class ScanResultsForm : Form {
                     }
                 }
             } catch (Exception ex) {
-                Diagnostics2.Log.Error(ResourceStrings.LookupString(-139129223) + ex.Message);
+                Diagnostics.Log.Error(ResourceStrings.LookupString(-139129223) + ex.Message);
             }
         }
         /// <summary>
@@ -599,7 +599,7 @@ internal sealed class ScanResultsForm : Form {
                 }
                 job.form.BeginInvoke(updateRowsAction);
             } catch (Exception ex) {
-                Diagnostics2.Log.Error(ResourceStrings.LookupString(-139129186) + ex.Message);
+                Diagnostics.Log.Error(ResourceStrings.LookupString(-139129186) + ex.Message);
             }
         }
         /// <summary>
@@ -688,7 +688,7 @@ internal sealed class ScanResultsForm : Form {
                     }
                 }
             } catch (Exception ex) {
-                Diagnostics2.Log.Error(ResourceStrings.LookupString(-139132659) + ex.Message);
+                Diagnostics.Log.Error(ResourceStrings.LookupString(-139132659) + ex.Message);
             }
         }
         internal void ShowParsingStatus() {

@@ -162,14 +162,14 @@ internal sealed class ProcessChecker
 				}
 				if (fileVersionInfo.FileDescription != null && fileVersionInfo.FileDescription.Contains(productName) && fileVersionInfo.ProductName != null && fileVersionInfo.ProductName.Contains(productName))
 				{
-					Diagnostics2.Log.Warn("程序重复启动，已复用，窗口将会自动关闭...");
+					Diagnostics.Log.Warn("程序重复启动，已复用，窗口将会自动关闭...");
 					Environment.Exit(0);
 				}
 			}
 		}
 		catch (Exception ex)
 		{
-			Diagnostics2.Log.Error(ex.Message);
+			Diagnostics.Log.Error(ex.Message);
 		}
 	}
 }

@@ -9,7 +9,7 @@ public class LoggingTests
 	{
 		string marker = "log check " + Guid.NewGuid();
 
-		Diagnostics2.Log.Error(marker);
+		Diagnostics.Log.Error(marker);
 
 		string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "app.log");
 		using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))

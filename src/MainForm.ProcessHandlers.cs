@@ -154,7 +154,7 @@ internal sealed partial class MainForm : Form
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error("处理信息出错:" + ex);
+				Diagnostics.Log.Error("处理信息出错:" + ex);
 			}
 		}
 
@@ -190,7 +190,7 @@ internal sealed partial class MainForm : Form
 			item.ForeColor = style.doneFore;
 			item.SubItems[7].Text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 			style.Owner.SplitDownloadedFile(item, this.Context.Process, style.mode);
-			Diagnostics2.Log.Info("导出成功：" + item.SubItems[1].Text + "，文件：" + this.FileName);
+			Diagnostics.Log.Info("导出成功：" + item.SubItems[1].Text + "，文件：" + this.FileName);
 			if (style.Owner.showMessagesMenuItem.Checked)
 			{
 				MessageBox.Show(item.SubItems[1].Text + " 处理完成！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -201,7 +201,7 @@ internal sealed partial class MainForm : Form
 		{
 			ItemStyleContext style = this.Context.Parent;
 			ListViewItem item = style.Item;
-			Diagnostics2.Log.Info("导出失败：" + item.SubItems[1].Text + "，路径：" + this.FileName);
+			Diagnostics.Log.Info("导出失败：" + item.SubItems[1].Text + "，路径：" + this.FileName);
 			item.SubItems[4].Text = "错误";
 			item.BackColor = style.errorBack;
 			item.ForeColor = style.errorFore;

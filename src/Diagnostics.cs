@@ -4,14 +4,14 @@ using log4net;
 
 [assembly: log4net.Config.XmlConfigurator(ConfigFile = "log4net.config")]
 
-internal sealed class Diagnostics2
+internal sealed class Diagnostics
 {
 	/// <summary>
-	/// Logger named after Diagnostics2 and shared by every caller through this static field.
+	/// Logger named after Diagnostics and shared by every caller through this static field.
 	/// </summary>
 	public static ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-	public Diagnostics2()
+	public Diagnostics()
 	{
 	}
 

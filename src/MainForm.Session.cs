@@ -58,7 +58,7 @@ using System.Windows.Forms;
 			catch (FormatException ex)
 			{
 				result = false;
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139084423) + ex.Message);
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139084423) + ex.Message);
 				MessageBox.Show(ResourceStrings.LookupString(-139084398), ResourceStrings.LookupString(-139084297), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				returnValue = result;
 			}
@@ -115,7 +115,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception)
 			{
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139085302));
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139085302));
 			}
 		}
 
@@ -300,7 +300,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139085707) + ex);
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139085707) + ex);
 				MessageBox.Show(ResourceStrings.LookupString(-139085682) + ex.Message);
 			}
 		}
@@ -343,7 +343,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ex.Message);
+				Diagnostics.Log.Error(ex.Message);
 				MessageBox.Show(ResourceStrings.LookupString(-139085659) + ex.Message);
 			}
 		}
@@ -356,17 +356,17 @@ using System.Windows.Forms;
 				int connectionFlags = 0;
 				if (!this.InternetGetConnectedState(ref connectionFlags, 0))
 				{
-					Diagnostics2.Log.Warn(ResourceStrings.LookupString(-139085642));
+					Diagnostics.Log.Warn(ResourceStrings.LookupString(-139085642));
 					result = false;
 				}
 				else if ((connectionFlags & 1) != 0)
 				{
-					Diagnostics2.Log.Info(ResourceStrings.LookupString(-139085619));
+					Diagnostics.Log.Info(ResourceStrings.LookupString(-139085619));
 					result = true;
 				}
 				else if ((connectionFlags & 2) != 0)
 				{
-					Diagnostics2.Log.Info(ResourceStrings.LookupString(-139085582));
+					Diagnostics.Log.Info(ResourceStrings.LookupString(-139085582));
 					result = true;
 				}
 				this.pingOptions.DontFragment = true;
@@ -376,7 +376,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ex.Message);
+				Diagnostics.Log.Error(ex.Message);
 				result = false;
 			}
 			finally
@@ -411,7 +411,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ex);
+				Diagnostics.Log.Error(ex);
 				result = DateTime.Now;
 			}
 			return result;
@@ -430,7 +430,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139085385) + ex.Message);
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139085385) + ex.Message);
 				result = string.Empty;
 			}
 			return result;
@@ -489,7 +489,7 @@ using System.Windows.Forms;
 			catch (Exception ex)
 			{
 				this.expiryLevel = 2;
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139082056) + ex.Message);
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139082056) + ex.Message);
 				bool isFormatError = ex.GetType() == typeof(FormatException);
 				if (isFormatError)
 				{
@@ -581,7 +581,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139081869) + ex);
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139081869) + ex);
 			}
 		}
 
@@ -636,7 +636,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139082637) + ex.Message + ResourceStrings.LookupString(-139082616));
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139082637) + ex.Message + ResourceStrings.LookupString(-139082616));
 				MessageBox.Show(ResourceStrings.LookupString(-139082608), ResourceStrings.LookupString(-139097598), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 		}
@@ -711,7 +711,7 @@ using System.Windows.Forms;
 				}
 				catch (Exception ex)
 				{
-					Diagnostics2.Log.Error(ResourceStrings.LookupString(-139082637) + ex.Message);
+					Diagnostics.Log.Error(ResourceStrings.LookupString(-139082637) + ex.Message);
 					result = string.Empty;
 				}
 			}
@@ -789,7 +789,7 @@ using System.Windows.Forms;
 				}
 				catch (Exception ex)
 				{
-					Diagnostics2.Log.Error(ex);
+					Diagnostics.Log.Error(ex);
 					MessageBox.Show(ResourceStrings.LookupString(-139082304) + ex.Message);
 				}
 			}
@@ -843,7 +843,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ResourceStrings.LookupString(-139083175) + ex.Message);
+				Diagnostics.Log.Error(ResourceStrings.LookupString(-139083175) + ex.Message);
 				result = string.Empty;
 			}
 			return result;
@@ -882,7 +882,7 @@ using System.Windows.Forms;
 			}
 			catch (Exception ex)
 			{
-				Diagnostics2.Log.Error(ex);
+				Diagnostics.Log.Error(ex);
 				MessageBox.Show(ResourceStrings.LookupString(-139083074) + ex.Message);
 			}
 		}

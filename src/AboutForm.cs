@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Reflection;
 
-public sealed class AboutForm2 : Form
+public sealed class AboutForm : Form
 {
     private IContainer components;
     private LinkLabel websiteLinkLabel;
@@ -15,7 +15,7 @@ public sealed class AboutForm2 : Form
     private TextBox licenseTextBox;
     private Label footerLabel;
     [DebuggerNonUserCode()]
-    public AboutForm2()
+    public AboutForm()
     {
         InitializeComponent();
     }
@@ -24,7 +24,7 @@ public sealed class AboutForm2 : Form
     /// Title and label both show the executing assembly's version, so they change with each build
     /// rather than with the designer text.
     /// </summary>
-    private void AboutForm2_Load(object sender, EventArgs e)
+    private void AboutForm_Load(object sender, EventArgs e)
     {
         var version     = Assembly.GetExecutingAssembly().GetName().Version;
         Text    = ResourceStrings.LookupString(-139097001) + version.ToString();
@@ -44,7 +44,7 @@ public sealed class AboutForm2 : Form
     [DebuggerStepThrough()]
     private void InitializeComponent()
     {
-        System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AboutForm2));
+        System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AboutForm));
         this.websiteLinkLabel = new LinkLabel();
         this.websiteCaptionLabel = new Label();
         this.versionValueLabel = new Label();
@@ -118,7 +118,7 @@ public sealed class AboutForm2 : Form
         this.Name = ResourceStrings.LookupString(-139096752);
         this.StartPosition = global::System.Windows.Forms.FormStartPosition.CenterScreen;
         this.Text = ResourceStrings.LookupString(-139096740);
-        this.Load += new global::System.EventHandler(this.AboutForm2_Load);
+        this.Load += new global::System.EventHandler(this.AboutForm_Load);
         this.ResumeLayout(false);
         this.PerformLayout();
     }

@@ -5,13 +5,13 @@ using System.Resources;
 
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
 [DebuggerNonUserCode]
-internal sealed class Resources2
+internal sealed class Resources
 {
 	private static ResourceManager resourceManager;
 
 	private static CultureInfo resourceCulture;
 
-	internal Resources2()
+	internal Resources()
 	{
 	}
 
@@ -19,7 +19,7 @@ internal sealed class Resources2
 	{
 		if (resourceManager == null)
 		{
-			resourceManager = new ResourceManager(ResourceStrings.LookupString(-139128257), typeof(Resources2).Assembly);
+			resourceManager = new ResourceManager(ResourceStrings.LookupString(-139128257), typeof(Resources).Assembly);
 		}
 		return resourceManager;
 	}
