@@ -24,7 +24,7 @@ internal static class FfmpegHelpers {
   /// There is no zero check. A zero denominator gives infinity or NaN instead of throwing. Example:
   /// {1, 1000} gives 0.001.
   /// </summary>
-  public static unsafe double RationalToDouble(AVRational* rational) => (double) rational->num / (double) rational->den;
+  public static unsafe double RationalToDouble(AVRational* rational) => (double) rational->num / rational->den;
 
   /// <summary>
   /// The by-reference time base is pinned with fixed so its address can go to the pointer overload.
@@ -42,8 +42,6 @@ internal static class FfmpegHelpers {
     if (timestamp == ffmpeg.AV_NOPTS_VALUE) return ResourceStrings.LookupString(-139092569);
     return (RationalToDouble(timeBase) * timestamp).ToString(ResourceStrings.LookupString(-139092557));
   }
-
-  public static string ErrorToString(int error) => FormatErrorMessage(error);
 
   public static unsafe string FormatErrorMessage(int error) {
     int bufferSize = 1024;
@@ -63,7 +61,7 @@ internal static class FfmpegHelpers {
     return result;
   }
 
-  public static unsafe string PtrToString(byte* text) => System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new System.IntPtr((void*) text)) ?? string.Empty;
+  public static unsafe string PtrToString(byte* text) => System.Runtime.InteropServices.Marshal.PtrToStringAnsi(new System.IntPtr(text)) ?? string.Empty;
 
   public static unsafe void WriteFrameData(byte* data, int lineSize, int width, int height, string fileName) {
   }

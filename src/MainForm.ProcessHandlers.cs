@@ -312,8 +312,7 @@ internal sealed partial class MainForm : Form
 				int index = this.Name.LastIndexOf("\\");
 				if (index > 0)
 				{
-					string str = this.Name.Substring(index);
-					this.Item.SubItems[1].Text = this.Title + str;
+					this.Item.SubItems[1].Text = this.Title + this.Name.Substring(index);
 				}
 				else
 				{

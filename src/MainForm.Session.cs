@@ -199,14 +199,13 @@ using System.Windows.Forms;
 						MessageBox.Show(ResourceStrings.LookupString(-139084911));
 						break;
 					}
-					int currentOpenMode = this.openMode;
-					if (currentOpenMode == 0)
+					if (this.openMode == 0)
 					{
 						this.openInternalMenuItem.Checked = true;
 						this.openDefaultMenuItem.Checked = false;
 						this.openExternalMenuItem.Checked = false;
 					}
-					else if (currentOpenMode == 1)
+					else if (this.openMode == 1)
 					{
 						this.openDefaultMenuItem.Checked = true;
 						this.openInternalMenuItem.Checked = false;
@@ -572,7 +571,6 @@ using System.Windows.Forms;
 								this.sourceTextBox.Text = lines[0].Substring(10);
 							}
 							this.StartAnalysis(1, string.Empty, 0);
-							Clipboard.Clear();
 							Clipboard.Clear();
 							this.analysisTimer.Start();
 						}

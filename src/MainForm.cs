@@ -45,7 +45,7 @@ internal sealed partial class MainForm : Form
             context.Process.Start ();
             context.Process.BeginOutputReadLine ();
             context.Process.BeginErrorReadLine ();
-            context.Item.Tag=Convert.ToInt32 (context.Process.Id);
+            context.Item.Tag=context.Process.Id;
             context.Item.SubItems [4].Text=ResourceStrings.LookupString (-139092192);
             context.Item.BackColor=startBack;
             context.Item.ForeColor=startFore;
@@ -63,8 +63,6 @@ internal sealed partial class MainForm : Form
 
             Diagnostics.Log.Error (ResourceStrings.LookupString (-139087194)+ex);
         }
-
-        return;
     }
 
     private void StartBatchProcess(ListViewItem item, int mode)
@@ -229,7 +227,7 @@ internal sealed partial class MainForm : Form
                                 for (firstIndex=0; firstIndex<segmentCount; firstIndex++)
                                 {
                                     startSecond=firstIndex*segmentLength;
-                                    SegmentSplitter.SplitSegment (startSecond.ToString()??string.Empty, targetPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+firstIndex.ToString ()+ extension);
+                                    SegmentSplitter.SplitSegment (startSecond.ToString(), targetPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+firstIndex.ToString ()+ extension);
                                 }
 
                             }
@@ -255,7 +253,7 @@ internal sealed partial class MainForm : Form
                                 for (secondIndex=0; secondIndex<segmentCount; secondIndex++)
                                 {
                                     startSecond=secondIndex*segmentLength;
-                                    SegmentSplitter.SplitSegment (startSecond.ToString()??string.Empty, targetPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+secondIndex.ToString ()+ extension);
+                                    SegmentSplitter.SplitSegment (startSecond.ToString(), targetPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+secondIndex.ToString ()+ extension);
                                 }
 
                             }
@@ -294,7 +292,7 @@ internal sealed partial class MainForm : Form
                                 for (thirdIndex=0; thirdIndex<segmentCount; thirdIndex++)
                                 {
                                     startSecond=thirdIndex*segmentLength;
-                                    SegmentSplitter.SplitSegment (startSecond.ToString()??string.Empty, targetPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+thirdIndex.ToString ()+ extension);
+                                    SegmentSplitter.SplitSegment (startSecond.ToString(), targetPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+thirdIndex.ToString ()+ extension);
                                 }
 
                             }
@@ -323,7 +321,7 @@ internal sealed partial class MainForm : Form
                     for (fourthIndex=0; fourthIndex<segmentCount; fourthIndex++)
                     {
                         startSecond=fourthIndex*segmentLength;
-                        SegmentSplitter.SplitSegment (startSecond.ToString()??string.Empty, existingPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+fourthIndex.ToString ()+ extension);
+                        SegmentSplitter.SplitSegment (startSecond.ToString(), existingPath, segmentPrefix+ResourceStrings.LookupString (-139089904)+fourthIndex.ToString ()+ extension);
                     }
 
                 }
@@ -340,7 +338,7 @@ internal sealed partial class MainForm : Form
 
     private void ShowEventMessage(object sender, EventArgs e)
     {
-        MessageBox.Show (ResourceStrings.LookupString (-139087771) + (sender != null ? sender.ToString () : null) + ResourceStrings.LookupString (-139090420) + e.ToString ());
+        MessageBox.Show (ResourceStrings.LookupString (-139087771) + sender + ResourceStrings.LookupString (-139090420) + e.ToString ());
     }
 
     private bool DownloadSegments()
@@ -445,8 +443,7 @@ internal sealed partial class MainForm : Form
             {
                 Console.WriteLine(ResourceStrings.LookupString (-139087549));
                 MergeSegments (targetDir, audioList);
-                result=true;
-                return result;
+                return true;
             }
 
             result = false;
@@ -524,7 +521,6 @@ internal sealed partial class MainForm : Form
                 {
                     if(nameTextBox.Text.Trim().Equals(string.Empty) || nameTextBox.Text.Trim().Contains (ResourceStrings.LookupString (-139088436)))
                     {
-                        Clipboard.Clear();
                         Clipboard.Clear();
                         MessageBox.Show(ResourceStrings.LookupString (-139084206), ResourceStrings.LookupString (-139097598), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         valid=false;
@@ -708,12 +704,10 @@ internal sealed partial class MainForm : Form
                 Clipboard.Clear();
                 if (confirmOverwriteMenuItem.Checked)
                 {
-                    MessageBoxButtons buttons=MessageBoxButtons.YesNo;
-                    DialogResult answer=MessageBox.Show (ResourceStrings.LookupString (-139083859) + outputName + ResourceStrings.LookupString (-139083828), ResourceStrings.LookupString (-139088339), buttons, MessageBoxIcon.Question);
+                    DialogResult answer=MessageBox.Show (ResourceStrings.LookupString (-139083859) + outputName + ResourceStrings.LookupString (-139083828), ResourceStrings.LookupString (-139088339), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (DialogResult.No == answer)
                     {
-                        result=false;
-                        return result;
+                        return false;
                     }
 
                     outputName=outputName+ResourceStrings.LookupString (-139089904)+DateTime.Now.ToString (ResourceStrings.LookupString (-139089896));
@@ -740,12 +734,10 @@ internal sealed partial class MainForm : Form
                     if (listItem.SubItems [4].Text.Contains (ResourceStrings.LookupString (-139092192))||listItem.SubItems [4].Text==ResourceStrings.LookupString (-139091301))
                     {
                         Clipboard.Clear ();
-                        MessageBoxButtons duplicateButtons=MessageBoxButtons.YesNo;
-                        var duplicateAnswer=MessageBox.Show (ResourceStrings.LookupString (-139083807)+outputName+ResourceStrings.LookupString (-139098983)+ extensionComboBox.Text+ResourceStrings.LookupString (-139083794), ResourceStrings.LookupString (-139088339), duplicateButtons, MessageBoxIcon.Question );
+                        var duplicateAnswer=MessageBox.Show (ResourceStrings.LookupString (-139083807)+outputName+ResourceStrings.LookupString (-139098983)+ extensionComboBox.Text+ResourceStrings.LookupString (-139083794), ResourceStrings.LookupString (-139088339), MessageBoxButtons.YesNo, MessageBoxIcon.Question );
                         if (DialogResult.No==duplicateAnswer)
                         {
-                            result =false;
-                            return result;
+                            return false;
                         }
 
                         outputName=outputName+ResourceStrings.LookupString (-139089904)+DateTime.Now.ToString (ResourceStrings.LookupString (-139089896));
@@ -762,8 +754,8 @@ internal sealed partial class MainForm : Form
         catch (Exception ex)
         {
             Diagnostics.Log.Error (ex.Message);
-            MessageBox.Show((ex.ToString ()??string.Empty));
-            return result=false;
+            MessageBox.Show(ex.ToString ());
+            return false;
         }
     }
 
@@ -848,8 +840,6 @@ internal sealed partial class MainForm : Form
 
     private bool HasDuplicateFile(string name, int mode)
     {
-        bool unique=true;
-        bool result;
         try
         {
             DirectoryInfo directory=null;
@@ -879,8 +869,7 @@ internal sealed partial class MainForm : Form
 
                     if(filePrefix==namePrefix)
                     {
-                        unique=false;
-                        return unique;
+                        return false;
                     }
 
                     continue;
@@ -888,13 +877,12 @@ internal sealed partial class MainForm : Form
 
                 if (file.Name == name + ResourceStrings.LookupString (-139098983) + extensionComboBox.Text)
                 {
-                    unique = false;
-                    return unique;
+                    return false;
                 }
 
             }
 
-            return result=unique;
+            return true;
         }
 
         catch (Exception ex)
@@ -902,7 +890,7 @@ internal sealed partial class MainForm : Form
             Diagnostics.Log.Error(ex.ToString());
             Diagnostics.Log.Fatal(ex.ToString());
             MessageBox.Show(ex.Message);
-            return result = false;
+            return false;
         }
     }
 
@@ -911,7 +899,6 @@ internal sealed partial class MainForm : Form
         try
         {
             LoadLayout();
-            File.Exists(configPath);
             versionCode=WindowsVersionHelper.GetWindowsVersion();
             if(PingHost()==false)
             {
@@ -932,7 +919,7 @@ internal sealed partial class MainForm : Form
             segmentsMenuItem.Enabled=true;
             analysisTimer.Start();
             logErrorsMenuItem.Checked=true;
-            bufferSize=Math.Max(10000000, 13000000);
+            bufferSize=13000000;
             FfmpegLoader.ConfigureRootPath();
             ffmpeg.avformat_network_init();
             interruptCallback=new AVIOInterruptCB_callback(OnInterrupt);

@@ -78,7 +78,7 @@ internal sealed class ScanResultsForm : Form {
             }
         } catch (Exception ex) {
             enabled = false;
-            Diagnostics.Log.Error((object)("  解析参数粘贴模式错误:" + ex.Message));
+            Diagnostics.Log.Error("  解析参数粘贴模式错误:" + ex.Message);
         }
         return enabled;
     }
@@ -149,7 +149,7 @@ internal sealed class ScanResultsForm : Form {
             // StartScan call adds one id.
             processIds.Add(watcher.process.Id);
         } catch (Exception ex) {
-            Diagnostics.Log.Error(ResourceStrings.LookupString(-139130297) + (ex == null ? null : ex.ToString()));
+            Diagnostics.Log.Error(ResourceStrings.LookupString(-139130297) + ex);
         }
     }
     /// <summary>
@@ -240,7 +240,7 @@ internal sealed class ScanResultsForm : Form {
             }
             return supported;
         } catch (Exception ex) {
-            Diagnostics.Log.Error((object)("视频地址不可用:" + ex.ToString()));
+            Diagnostics.Log.Error("视频地址不可用:" + ex.ToString());
             return false;
         }
     }
@@ -259,8 +259,7 @@ internal sealed class ScanResultsForm : Form {
         // format used in the message.
         if (e.ColumnIndex == 6) {
             string format = resultsGrid.CurrentRow.Cells[2].Value.ToString();
-            string link = string.Empty;
-            link = resultsGrid.CurrentRow.Cells[7].Value.ToString();
+            string link = resultsGrid.CurrentRow.Cells[7].Value.ToString();
             string message = format + "  的内容已复制到系统剪贴板" + link;
             if (link != string.Empty) {
                 // 复制
@@ -369,7 +368,7 @@ internal sealed class ScanResultsForm : Form {
                             process = Process.GetProcessById(processId);
                         } catch (Exception ex) {
                             if (ex.Message.Contains(ResourceStrings.LookupString(-139132725))) {
-                                Diagnostics.Log.Error((object)("解析参数结束了:" + ex.Message));
+                                Diagnostics.Log.Error("解析参数结束了:" + ex.Message);
                             }
                             continue;
                         }
@@ -378,7 +377,7 @@ internal sealed class ScanResultsForm : Form {
                                 process.Kill();
                                 analyzeButton.Text = "解析参数";
                             } catch (Exception killError) {
-                                Diagnostics.Log.Error((object)("错误1:" + killError.Message));
+                                Diagnostics.Log.Error("错误1:" + killError.Message);
                                 MessageBox.Show(killError.Message);
                             }
                         }
@@ -387,7 +386,7 @@ internal sealed class ScanResultsForm : Form {
                     analyzeButton.Text = "解析参数";
                     MessageBox.Show("分析已停止", "提示框", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 } catch (Exception stopError) {
-                    Diagnostics.Log.Error((object)("错误1:" + stopError.Message));
+                    Diagnostics.Log.Error("错误1:" + stopError.Message);
                     MessageBox.Show(stopError.Message);
                 }
             }
