@@ -15,7 +15,7 @@ internal sealed partial class MainForm : Form
 	private IniFile configStore = new IniFile(AppDomain.CurrentDomain.BaseDirectory + "config.ini");
 	private Database database = new Database(AppDomain.CurrentDomain.BaseDirectory + "records.db");
 	private StartupLoader startupLoader = new StartupLoader();
-	private string configPath = AppDomain.CurrentDomain.BaseDirectory + "user.dat";
+	private string userFilePath = AppDomain.CurrentDomain.BaseDirectory + "user.dat";
 	private string sessionPath = AppDomain.CurrentDomain.BaseDirectory + "session.dat";
 	private string downloaderPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ffmpeg.exe");
 	private string playerPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ffplay.exe");
@@ -253,14 +253,14 @@ internal sealed partial class MainForm : Form
 	{
 		public ProcessHandler Parent;
 
-		public string Path;
+		public string Line;
 
 		/// <summary>
 		/// Keeps the line as the warning FinalizeItem shows once the row is done.
 		/// </summary>
-		internal void ParsePath()
+		internal void KeepWarning()
 		{
-			this.Parent.Context.Form.pendingWarning = this.Path.Trim();
+			this.Parent.Context.Form.pendingWarning = this.Line.Trim();
 		}
 	}
 
@@ -391,8 +391,8 @@ internal sealed partial class MainForm : Form
 				Match time = Regex.Match(e.Data, "time=(\\d+:\\d\\d:\\d\\d)");
 				if (time.Success)
 				{
-					updater.Path = time.Groups[1].Value;
-					this.Parent.Owner.itemsListView.BeginInvoke(new Action(updater.SetPathText));
+					updater.TimeText = time.Groups[1].Value;
+					this.Parent.Owner.itemsListView.BeginInvoke(new Action(updater.SetTimeText));
 				}
 				return;
 			}

@@ -45,27 +45,27 @@ internal sealed partial class MainForm : Form
 				if (e.Data.Contains("Conversion failed!"))
 				{
 					this.State = 3;
-					this.Context.Form.itemsListView.Invoke(this.Context.ShowError ?? (this.Context.ShowError = new Action(this.Context.MarkPending)));
+					this.Context.Form.itemsListView.Invoke(this.Context.ShowError ?? (this.Context.ShowError = new Action(this.Context.MarkRetry)));
 					return;
 				}
 				if (e.Data.Contains("already exists. Exiting."))
 				{
 					this.State = 3;
-					this.Context.Form.itemsListView.Invoke(this.Context.ShowWarning ?? (this.Context.ShowWarning = new Action(this.Context.MarkFailedItem)));
+					this.Context.Form.itemsListView.Invoke(this.Context.ShowWarning ?? (this.Context.ShowWarning = new Action(this.Context.MarkFileExists)));
 					return;
 				}
-				lineContext.Path = e.Data;
-				if (lineContext.Path.Contains("imponderable value"))
+				lineContext.Line = e.Data;
+				if (lineContext.Line.Contains("imponderable value"))
 				{
-					this.Context.Form.itemsListView.BeginInvoke(new Action(lineContext.ParsePath));
+					this.Context.Form.itemsListView.BeginInvoke(new Action(lineContext.KeepWarning));
 					return;
 				}
-				lineContext.Path = new Regex(".000000:.:.*.:").Replace(lineContext.Path, "");
-				if (lineContext.Path.StartsWith("frame=") && lineContext.Path.Contains("kbits/s"))
+				lineContext.Line = new Regex(".000000:.:.*.:").Replace(lineContext.Line, "");
+				if (lineContext.Line.StartsWith("frame=") && lineContext.Line.Contains("kbits/s"))
 				{
 					ResultUpdater updater = new ResultUpdater();
 					updater.Parent = lineContext;
-					this.Lines = updater.Parent.Path.Split(new char[]
+					this.Lines = updater.Parent.Line.Split(new char[]
 					{
 						' '
 					});
@@ -107,14 +107,14 @@ internal sealed partial class MainForm : Form
 					this.Context.Form.itemsListView.BeginInvoke(new Action(updater.UpdateRow));
 				}
 				this.Context.Progress.SetProgress(this.Context.Speed);
-				if (lineContext.Path.StartsWith("Output #0"))
+				if (lineContext.Line.StartsWith("Output #0"))
 				{
 					this.Context.Form.itemsListView.BeginInvoke(this.Context.ShowStart ?? (this.Context.ShowStart = new Action(this.Context.MarkRunning)));
 				}
-				if (lineContext.Path.StartsWith("Exiting normally") && lineContext.Path.Contains("received signal"))
+				if (lineContext.Line.StartsWith("Exiting normally") && lineContext.Line.Contains("received signal"))
 				{
 					this.Context.Progress.SetProgress(0f);
-					string[] parts = lineContext.Path.Split(new char[]
+					string[] parts = lineContext.Line.Split(new char[]
 					{
 						' '
 					});
@@ -170,15 +170,15 @@ internal sealed partial class MainForm : Form
 
 	private sealed class ItemStatusUpdater
 	{
-		public string Path;
+		public string TimeText;
 
 		public string FileName;
 
 		public ItemContext Context;
 
-		internal void SetPathText()
+		internal void SetTimeText()
 		{
-			this.Context.Parent.Item.SubItems[3].Text = this.Path;
+			this.Context.Parent.Item.SubItems[3].Text = this.TimeText;
 		}
 
 		internal void MarkDone()
@@ -272,12 +272,12 @@ internal sealed partial class MainForm : Form
 
 		public Action ShowDone;
 
-		internal void MarkPending()
+		internal void MarkRetry()
 		{
 			this.Item.SubItems[4].Text = "失败，请重试!";
 		}
 
-		internal void MarkFailedItem()
+		internal void MarkFileExists()
 		{
 			this.Item.SubItems[4].Text = "失败，文件已存在!";
 			MessageBox.Show("转换时出错，导出的文件已存在，无法再去覆盖原文件，请尝试换一个导出名称试试。", "错误", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

@@ -281,9 +281,9 @@ using System.Windows.Forms;
 					}
 				}
 				IFormatter formatter = new BinaryFormatter();
-				if (File.Exists(this.configPath))
+				if (File.Exists(this.userFilePath))
 				{
-					Stream stream = new FileStream(this.configPath, FileMode.Open, FileAccess.Read, FileShare.Read);
+					Stream stream = new FileStream(this.userFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 					User user = (User)formatter.Deserialize(stream);
 					stream.Close();
 					this.formatId = user.GetGeshiId();
@@ -324,7 +324,7 @@ using System.Windows.Forms;
 			user.SetToolItemAutoDown(this.autoDownloadMenuItem.Checked);
 			user.SetCheckDownDoneTx(this.checkDoneMenuItem.Checked);
 			user.SetToolFileNameExsiTx(this.skipExistingMenuItem.Checked);
-			Stream stream = new FileStream(this.configPath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+			Stream stream = new FileStream(this.userFilePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
 			new BinaryFormatter().Serialize(stream, user);
 			stream.Close();
 		}

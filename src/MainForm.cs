@@ -699,7 +699,7 @@ internal sealed partial class MainForm : Form
                 }
             }
 
-            if (HasDuplicateFile(outputName, mode) == false)
+            if (IsFileNameUnique(outputName, mode) == false)
             {
                 Clipboard.Clear();
                 if (confirmOverwriteMenuItem.Checked)
@@ -838,7 +838,7 @@ internal sealed partial class MainForm : Form
 
     }
 
-    private bool HasDuplicateFile(string name, int mode)
+    private bool IsFileNameUnique(string name, int mode)
     {
         try
         {

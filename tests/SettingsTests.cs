@@ -19,7 +19,7 @@ public class SettingsTests
 			FormHarness.Call(form, "SaveUserData");
 
 			User user;
-			using (FileStream stream = File.OpenRead((string)FormHarness.Get(form, "configPath")))
+			using (FileStream stream = File.OpenRead((string)FormHarness.Get(form, "userFilePath")))
 			{
 				user = (User)new BinaryFormatter().Deserialize(stream);
 			}
