@@ -854,9 +854,8 @@ using System.Windows.Forms;
 				bool hasSelection = this.itemsListView.SelectedItems.Count >= 1;
 				if (hasSelection)
 				{
-					foreach (object obj in this.itemsListView.SelectedItems)
+					foreach (ListViewItem listViewItem in this.itemsListView.SelectedItems)
 					{
-						ListViewItem listViewItem = (ListViewItem)obj;
 						string data = listViewItem.SubItems[9].Text;
 						data = this.NormalizeRecordText(data);
 						bool hasName = !string.IsNullOrEmpty(listViewItem.SubItems[5].Text);

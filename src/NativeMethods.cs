@@ -1,8 +1,15 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
-internal sealed partial class NativeMethods
+internal sealed class NativeMethods
 {
+	[DllImport("user32.dll", EntryPoint = "RegisterHotKey", SetLastError = true)]
+	public static extern bool RegisterHotKey(IntPtr hWnd, int id, NativeMethods.HotKeyModifiers fsModifiers, Keys vk);
+
+	[DllImport("user32.dll", EntryPoint = "UnregisterHotKey", SetLastError = true)]
+	public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+
 	/// <summary>
 	/// The fsModifiers flags of RegisterHotKey.
 	/// </summary>

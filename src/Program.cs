@@ -125,15 +125,6 @@ internal static class Program
 	}
 }
 
-internal sealed partial class NativeMethods
-{
-	[DllImport("user32.dll", EntryPoint = "RegisterHotKey", SetLastError = true)]
-	public static extern bool RegisterHotKey(IntPtr hWnd, int id, NativeMethods.HotKeyModifiers fsModifiers, Keys vk);
-
-	[DllImport("user32.dll", EntryPoint = "UnregisterHotKey", SetLastError = true)]
-	public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-}
-
 internal sealed class ProcessChecker
 {
 	internal static void CheckDuplicateInstance()
